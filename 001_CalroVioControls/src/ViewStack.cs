@@ -1,0 +1,200 @@
+namespace CalroVio.Controls
+{
+	using System;
+	using System.Collections.Specialized;
+	using System.Windows;
+	using System.Windows.Controls;
+	using System.Windows.Controls.Primitives;
+	using CustomControls.Events;
+
+	/// <summary>
+	/// Shows exactly one child at a time, the one at SelectedIndex; every other child is collapsed.
+	/// </summary>
+	public class ViewStack : ItemsControl
+	{
+		#region Fields (3)
+
+		public static readonly DependencyProperty SelectedChildProperty = DependencyProperty.Register("SelectedChild", typeof(FrameworkElement), typeof(ViewStack), new PropertyMetadata(OnSelectedChildChanged));
+		public static readonly DependencyProperty SelectedIndexProperty = DependencyProperty.Register("SelectedIndex", typeof(Int32), typeof(ViewStack), new PropertyMetadata(OnSelectedIndexChanged));
+		private bool __loaded = false;
+
+		#endregion Fields
+
+		#region Constructors (1)
+
+		public ViewStack()
+		{
+			Loaded += new RoutedEventHandler(ViewStack_Loaded);
+		}
+
+		#endregion Constructors
+
+		#region Events (1)
+
+		public event ChangedEventHandler Changed;
+
+		#endregion Events
+
+		#region Properties (3)
+
+		public Boolean IsLoaded { get { return __loaded; } }
+
+		public FrameworkElement SelectedChild
+		{
+			get { return (FrameworkElement)GetValue(SelectedChildProperty); }
+
+			set
+			{
+				// A null value fails the Contains test and reaches the else branch.
+				if (value != null && Items.Contains(value))
+				{
+					SetValue(SelectedChildProperty, value);
+				}
+				else
+				{
+					if (!value.Name.Equals(""))
+					{						
+						throw new Exception("Control '" + value.Name + "' is not a child of the ViewStack.");
+					}
+					else
+					{
+						throw new Exception("Control '" + value.ToString() + "' is not a child of the ViewStack.");
+					}
+				}
+			}
+		}
+
+		public Int32 SelectedIndex
+		{
+			get { return (Int32)GetValue(SelectedIndexProperty); }
+
+			set
+			{
+				// Before Loaded any index is stored unchecked, since children may not be added
+				// yet; it is applied once loaded.
+				if ((value >= 0 && value < Items.Count) || !IsLoaded)
+				{
+					ViewStackChangedEventArgs tmp = new ViewStackChangedEventArgs(SelectedIndex, value);
+					if (tmp.OldIndex != tmp.NewIndex && IsLoaded)
+					{
+						// Changed is raised without a null check; the empty catch also swallows
+						// the null-reference error when nobody subscribes, and any subscriber
+						// exception.
+						try
+						{
+							Changed(this, tmp);								
+						}
+						catch (Exception)
+						{
+						}
+					}
+
+					SetValue(SelectedIndexProperty, value);
+				}
+
+				// An out-of-range index after loading is rejected after the check above, so the
+				// stored value stays unchanged.
+				if (IsLoaded)
+				{
+					if (value < 0 || value >= Items.Count)
+					{
+						throw new Exception("Child with index " + value + " does not exist.");
+					}
+				}
+			}
+		}
+
+		#endregion Properties
+
+		#region Methods (5)
+
+		// Private Methods (5) 
+
+		private void ApplySelectedIndex()
+		{
+			for (Int32 i = 0; i < Items.Count; ++i)
+			{
+				(Items[i] as FrameworkElement).Visibility = (i == SelectedIndex) ? Visibility.Visible : Visibility.Collapsed;
+			}
+		}
+
+		private static void OnSelectedChildChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
+		{
+			ViewStack tmp = d as ViewStack;
+			if (tmp.IsLoaded)
+			{
+				// Going through SelectedIndex keeps the index and the Changed event consistent
+				// with the child.
+				tmp.SelectedIndex = tmp.Items.IndexOf(e.NewValue);
+			}
+		}
+
+		private static void OnSelectedIndexChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
+		{
+			ViewStack tmp = d as ViewStack;
+			if (tmp.IsLoaded)
+			{
+				for (Int32 i = 0; i < tmp.Items.Count; ++i)
+				{
+					(tmp.Items[i] as FrameworkElement).Visibility = (i == (Int32)e.NewValue) ? Visibility.Visible : Visibility.Collapsed;
+				}
+			}
+		}
+
+		protected override void OnItemsChanged(NotifyCollectionChangedEventArgs e)
+		{
+			if (e.Action == NotifyCollectionChangedAction.Add || e.Action == NotifyCollectionChangedAction.Replace)
+			{
+				for (Int32 i = 0; i < e.NewItems.Count; ++i)
+				{
+					// Only panels or nested ViewStacks are accepted as children.
+					if (!(e.NewItems[i] is Panel) && !(e.NewItems[i] is ViewStack))
+					{
+						throw new Exception
+						(
+							"Item at index " + e.NewStartingIndex + " which is currently a " +
+							(e.NewItems[i].GetType().FullName) + " has to be a Canvas, Grid or ViewStack."
+						);
+					}
+				}
+
+				// Inserting at or before the selection shifts it right so the same child stays
+				// shown: selection 2 with 1 item inserted at 0 becomes 3.
+				if (IsLoaded && e.NewStartingIndex <= SelectedIndex)
+				{
+					SelectedIndex += e.NewItems.Count;
+				}
+
+				base.OnItemsChanged(e);
+				ApplySelectedIndex();				
+			}
+			else if (e.Action == NotifyCollectionChangedAction.Remove)
+			{
+				// Removing the selected child selects the one before it; removing child 0 gives
+				// -1.
+				if (e.OldStartingIndex == SelectedIndex)
+				{
+					SelectedIndex = e.OldStartingIndex - 1;
+				}
+
+				base.OnItemsChanged(e);
+				ApplySelectedIndex();
+			}
+			else
+			{
+				base.OnItemsChanged(e);
+			}
+		}
+
+		/// <summary>
+		/// Until loaded, index changes are only stored; visibility is first applied here.
+		/// </summary>
+		private void ViewStack_Loaded(object sender, RoutedEventArgs e)
+		{
+			__loaded = true;
+			ApplySelectedIndex();
+		}
+
+		#endregion Methods
+	}
+}
