@@ -293,19 +293,12 @@ namespace CalroVio.Tests
 		}
 
 		[Fact]
-		public async Task ASecondCommandWhileOneIsPendingThrows()
+		public void ASecondCommandWhileOneIsPendingThrows()
 		{
-			using var standIn = new VarioStandIn();
-			var vario = await Connect(standIn);
-			var thrown = new TaskCompletionSource<Exception>(TaskCreationOptions.RunContinuationsAsynchronously);
-			vario.LogReceived += (s, e) =>
-			{
-				// The reader thread is held here, so the reply to this read cannot come yet.
-				vario.ReadLog(1);
-				thrown.TrySetResult(Record.Exception(() => vario.ReadLog(2)));
-			};
+			using var silent = new SilentStandIn();
+			var vario = Attach(silent);
 			vario.ReadLog(0);
-			var error = await thrown.Task.WaitAsync(Wait);
+			var error = Assert.Throws<Exception>(() => vario.ReadLog(1));
 			Assert.Contains("READ_LOG command has not completed", error.Message);
 		}
 
@@ -332,35 +325,49 @@ namespace CalroVio.Tests
 		}
 
 		[Fact]
-		public async Task AReplyOtherThanTheOneExpectedIsAnError()
+		public void AReplyOtherThanTheOneExpectedIsAnErrorAndATrackReadIsRetried()
 		{
-			using var standIn = new VarioStandIn();
-			var log = SampleLog(50);
-			standIn.StoreTrack(log.TrackAddress, new byte[150]);
-			var vario = await Connect(standIn);
-
+			using var silent = new SilentStandIn();
+			var vario = Attach(silent);
+			vario.InitializeVario();
+			vario.Feed(Reply(VarioResponse.INITIALIZED, 1));
 			var commands = new List<byte[]>();
 			vario.VarioCommandSent += (s, e) => commands.Add(e.RawData);
-			var mismatch = NextLog(vario);
-			vario.ReadLog(0);
-			var ok = new byte[VarioStandIn.ReportLength];
-			ok[1] = 0x23;
-			ok[2] = (byte)VarioResponse.OK;
-			ok[^2] = 0xF0;
-			vario.Feed(ok);
-			var bad = await mismatch;
-			Assert.True(bad.HasErrors);
-			Assert.Equal(VarioResponse.OK, bad.ActualResponse);
+			ReceivingVarioData<VarioLogEventArgs> log = null;
+			vario.LogReceived += (s, e) => log = e;
+			var tracks = new List<ReceivingVarioData<VarioTrackEventArgs>>();
+			vario.TrackReceived += (s, e) => tracks.Add(e);
 
-			var track = NextTrack(vario);
-			vario.ReadTracks(log);
-			ok[^2] = 0xF1;
-			vario.Feed(ok);
-			Assert.True((await track).HasErrors);
-			var retried = NextTrack(vario);
+			vario.ReadLog(0);
+			vario.Feed(Reply(VarioResponse.OK, 2));
+			Assert.True(log.HasErrors);
+			Assert.Equal(VarioResponse.OK, log.ActualResponse);
+
+			vario.ReadTracks(SampleLog(50));
+			vario.Feed(Reply(VarioResponse.OK, 3));
+			Assert.True(tracks[0].HasErrors);
+			Assert.Null(tracks[0].Data);
 			vario.ContinueReadingTrackData();
-			Assert.False((await retried).HasErrors);
 			Assert.Equal(commands[^2][4..9], commands[^1][4..9]);
+			vario.Feed(Reply(VarioResponse.TRACK, 4));
+			Assert.False(tracks[1].HasErrors);
+			Assert.Equal(57, tracks[1].Data.TrackData.Length);
 		}
+
+		static byte[] Reply(VarioResponse response, ushort counter)
+		{
+			var report = new byte[VarioStandIn.ReportLength];
+			report[1] = 0x23;
+			report[2] = (byte)response;
+			report[3] = 4;
+			BitConverter.GetBytes(counter).CopyTo(report, report.Length - 2);
+			return report;
+		}
+	}
+
+	/// <summary>A device that takes commands and never answers.</summary>
+	public class SilentStandIn : VarioStandIn
+	{
+		public override void Write(byte[] buffer, int offset, int count) { }
 	}
 }
