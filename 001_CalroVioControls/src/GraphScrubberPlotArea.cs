@@ -16,6 +16,10 @@ namespace CalroVio.Controls
     /// </summary>
     public class GraphScrubberPlotArea:Control
     {
+        public GraphScrubberPlotArea()
+        {
+            DefaultStyleKey = typeof(GraphScrubberPlotArea);
+        }
 
         /// <summary>
         /// A list of items that are used to plot a spark lview
