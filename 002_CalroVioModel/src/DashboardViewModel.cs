@@ -57,6 +57,7 @@ namespace CalroVio.Model
             Flights = lst;
 
             DownloadAllFlightsCommand = new DelegateCommand( ( c ) => OnDownloadAllFlightTracks() );
+            ReadAllLogsCommand = new DelegateCommand( ( c ) => OnReadAllLogs() );
             DownloadedFlightCollection = new ObservableCollection<DownloadedFlight>();
 
 

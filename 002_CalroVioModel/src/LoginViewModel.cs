@@ -48,6 +48,13 @@ namespace CalroVio.Model
         public DelegateCommand LoginCommand { get; set; }
         #endregion
 
+        #region Constructors
+        public LoginViewModel()
+        {
+            this.LoginCommand = new DelegateCommand(this.OnLogin);
+        }
+        #endregion
+
         #region Methods        
         /// <summary>
         /// Each call adds another Completed handler to the shared client, so repeated logins call
@@ -58,14 +65,26 @@ namespace CalroVio.Model
             this.Message = "Logging in...";
             ServiceManager.authenticationClient.AuthenticateUserCompleted += new EventHandler<AuthenticateUserCompletedEventArgs>(authenticationClient_AuthenticateUserCompleted);
 
-            // This call is asynchronous. The reply arrives later through the Completed event, and
-            // Message keeps showing "Logging in..." until something else changes it.
+            // This call is asynchronous. The reply arrives later through the Completed event, whose
+            // handler sets Message to the outcome.
             ServiceManager.authenticationClient.AuthenticateUserAsync(this.UserName, this.Password);
         }
 
         void authenticationClient_AuthenticateUserCompleted(object sender, AuthenticateUserCompletedEventArgs e)
         {
-                        
+            if (e.Error != null)
+            {
+                this.Message = e.Error.Message;
+            }
+            else if (e.Result)
+            {
+                this.Message = "Signed in.";
+                ModelLocator.Instance.AppViewModel.IsUserLoggedIn = true;
+            }
+            else
+            {
+                this.Message = "Not signed in: the user name or password was not accepted.";
+            }
         }
         #endregion
     }

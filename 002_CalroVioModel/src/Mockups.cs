@@ -1,5 +1,3 @@
-using CalroVio.Data.Entities;
-using CalroVio.Usb.Model;
 
 namespace CalroVio.Model
 {

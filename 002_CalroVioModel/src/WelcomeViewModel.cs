@@ -1,7 +1,6 @@
 using CalroVio.Model.Controllers;
 using CalroVio.Model.Welcome;
 using CalroVio.Services;
-using CalroVio.Services.CalroVioServiceReference;
 using CalroVio.Shared.Controller;
 using System;
 

@@ -66,3 +66,24 @@ namespace CalroVio.Usb
 		High = 3
 	}
 }
+
+namespace CalroVio.Usb
+{
+	/// <summary>
+	/// A track entry, one each track interval: TrackEntrySize (3) bytes holding the altitude in
+	/// centimetres, unsigned little-endian, as the realtime altitude.
+	/// </summary>
+	public static class TrackEntry
+	{
+		public const int Size = 3;
+
+		/// <summary>
+		/// The altitude of the entry at index in the track bytes.
+		/// </summary>
+		public static int AltitudeCm(byte[] track, int index)
+		{
+			int at = index * Size;
+			return track[at] | (track[at + 1] << 8) | (track[at + 2] << 16);
+		}
+	}
+}

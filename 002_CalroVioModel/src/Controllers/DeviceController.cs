@@ -7,8 +7,6 @@ using CalroVio.Shared.Controller;
 using CalroVio.Usb;
 using CalroVio.Services;
 using CalroVio.Services.AuthenticationServiceReference;
-using CalroVio.Services.FlightService;
-using CalroVio.Services.CalroVioServiceReference;
 
 namespace CalroVio.Model.Controllers
 {

@@ -1,5 +1,4 @@
 using CalroVio.Data;
-using CalroVio.Services.CalroVioServiceReference;
 using CalroVio.Usb;
 using CalroVio.Shared;
 using CalroVio.Shared.Extensions;
