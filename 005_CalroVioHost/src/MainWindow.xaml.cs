@@ -22,6 +22,8 @@ namespace CalroVio.Host
             // the window is loaded.
             Loaded += MainWindow_Loaded;
             InitializeComponent();
+            // The views move between each other only through the navigation controller.
+            NavigationController.Instance.ShowViewEvent += (sender, e) => ViewContainer.ShowView(e.Name, e.DataContext, e.Unload);
         }
 
         /// <summary>
