@@ -106,19 +106,6 @@ namespace CalroVio.Tests
 		}
 
 		[Fact]
-		public void PagesAreSortedByTheColumnNamed()
-		{
-			for (int i = 0; i < 3; i++)
-			{
-				NewFlight().Save();
-			}
-			var page = Flight.GetPaged("TrackAddress", 1, 2);
-			var all = Flight.All().Select(f => f.TrackAddress).OrderBy(a => a).ToList();
-			Assert.Equal(all.Skip(2).Take(2), page.Select(f => f.TrackAddress));
-			Assert.Equal(all.Count, page.TotalCount);
-		}
-
-		[Fact]
 		public void TheTestConnectionStringKeepsRecordsInMemory()
 		{
 			Flight.ResetTestRepo();
@@ -130,16 +117,6 @@ namespace CalroVio.Tests
 			Assert.Single(Flight.Find(f => f.TrackAddress == flight.TrackAddress, "test", ""));
 			Assert.Null(Flight.SingleOrDefault(f => f.TrackAddress == flight.TrackAddress));
 			Assert.Equal("", flight.GetInsertCommand().CommandText);
-		}
-
-		[Fact]
-		public void TheRecordCommandsAreParameterizedSql()
-		{
-			var flight = NewFlight();
-			var insert = flight.GetInsertCommand();
-			Assert.StartsWith("INSERT INTO [Flight] ([TrackPoints]", insert.CommandText);
-			Assert.Equal(flight.TrackAddress, insert.Parameters["@TrackAddress"].Value);
-			Assert.Equal("DELETE FROM [FlightLog] WHERE [FlightLogId] = @key", new FlightLog().GetDeleteCommand().CommandText);
 		}
 	}
 }

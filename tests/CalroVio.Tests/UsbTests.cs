@@ -111,6 +111,20 @@ namespace CalroVio.Tests
 		}
 
 		[Fact]
+		public async Task ALogWithNoAltitudesIsInvalidAndATrackPastTheMemoryIsRefused()
+		{
+			using var standIn = new VarioStandIn();
+			standIn.StoreLog(5, new VarioLog { StartTime = new DateTime(2026, 7, 4, 11, 0, 0), EndTime = new DateTime(2026, 7, 4, 11, 5, 0), TrackAddress = VarioDevice.FIRST_TRACK, TrackPoints = 0 });
+			var vario = await Connect(standIn);
+			var reply = NextLog(vario);
+			vario.ReadLog(5);
+			Assert.False((await reply).Data.IsValid);
+
+			Assert.True(vario.IsTrackSizeValid(1000, VarioDevice.FIRST_TRACK));
+			Assert.False(vario.IsTrackSizeValid(2, VarioDevice.LAST_TRACK - 5));
+		}
+
+		[Fact]
 		public async Task ReadsTheTracksOfALogIn57ByteRequests()
 		{
 			using var standIn = new VarioStandIn();
