@@ -72,11 +72,7 @@ namespace CalroVio.Model
 
         void authenticationClient_AuthenticateUserCompleted(object sender, AuthenticateUserCompletedEventArgs e)
         {
-            if (e.Error != null)
-            {
-                this.Message = e.Error.Message;
-            }
-            else if (e.Result)
+            if (e.Result)
             {
                 this.Message = "Signed in.";
                 ModelLocator.Instance.AppViewModel.IsUserLoggedIn = true;
