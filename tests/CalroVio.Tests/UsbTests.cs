@@ -56,11 +56,6 @@ namespace CalroVio.Tests
 			return Next<ReceivingVarioData<VarioLogEventArgs>>(h => vario.LogReceived += new VarioLogEventHandler(h));
 		}
 
-		static Task<ReceivingVarioData<VarioTrackEventArgs>> NextTrack(VarioDevice vario)
-		{
-			return Next<ReceivingVarioData<VarioTrackEventArgs>>(h => vario.TrackReceived += new VarioTrackEventHandler(h));
-		}
-
 		internal static VarioLog SampleLog(int points)
 		{
 			return new VarioLog { StartTime = new DateTime(2026, 7, 4, 11, 30, 5), EndTime = new DateTime(2026, 7, 4, 12, 45, 0), StartAltitude = 120000, EndAltitude = 45000, MaxAltitude = 210000, MaxClimb = 420, MaxSink = -380, TrackAddress = VarioDevice.FIRST_TRACK + 30, TrackPoints = points, TrackInterval = 2 };
