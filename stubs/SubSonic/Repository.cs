@@ -92,17 +92,7 @@ namespace SubSonic.Repository
 
 		public bool Load(T item, Expression<Func<T, bool>> expression)
 		{
-			T found = Find(expression).FirstOrDefault();
-			if (found == null)
-			{
-				return false;
-			}
-			foreach (IColumn column in GetTable().Columns)
-			{
-				var property = typeof(T).GetProperty(column.Name);
-				property.SetValue(item, property.GetValue(found));
-			}
-			return true;
+			return Records.CopyColumns(GetTable(), Find(expression).FirstOrDefault(), item);
 		}
 
 		/// <summary>
@@ -216,15 +206,7 @@ namespace SubSonic.Repository
 
 		public bool Load(T item, Expression<Func<T, bool>> expression)
 		{
-			T found = Find(expression).FirstOrDefault();
-			if (found != null)
-			{
-				foreach (var property in typeof(T).GetProperties().Where(p => p.CanRead && p.CanWrite))
-				{
-					property.SetValue(item, property.GetValue(found));
-				}
-			}
-			return found != null;
+			return Records.CopyColumns(GetTable(), Find(expression).FirstOrDefault(), item);
 		}
 
 		public object Add(T item, IDataProvider provider)
@@ -257,6 +239,26 @@ namespace SubSonic.Repository
 		public void DeleteMany(Expression<Func<T, bool>> expression)
 		{
 			_items.RemoveAll(expression.Compile().Invoke);
+		}
+	}
+
+	internal static class Records
+	{
+		/// <summary>
+		/// Copies the table's columns of a found record into item; false when none was found.
+		/// </summary>
+		internal static bool CopyColumns<T>(ITable table, T found, T item) where T : class
+		{
+			if (found == null)
+			{
+				return false;
+			}
+			foreach (IColumn column in table.Columns)
+			{
+				var property = typeof(T).GetProperty(column.Name);
+				property.SetValue(item, property.GetValue(found));
+			}
+			return true;
 		}
 	}
 }

@@ -38,10 +38,7 @@ namespace CalroVio.Stubs
 
 		public VarioStandIn()
 		{
-			for (int i = 0; i < LogSlots; i++)
-			{
-				logs[i] = Erased(VarioLog.PayloadSize);
-			}
+			EraseLogs();
 			TrackMemory = Erased(VarioDevice.LAST_TRACK + 1 - VarioDevice.FIRST_TRACK);
 			Options = (byte[])FactoryOptions.Clone();
 		}
@@ -154,10 +151,7 @@ namespace CalroVio.Stubs
 					Reply(VarioResponse.REALTIME_DATA, values);
 					break;
 				case VarioCommand.ERASE_FLIGHTS:
-					for (int i = 0; i < LogSlots; i++)
-					{
-						logs[i] = Erased(VarioLog.PayloadSize);
-					}
+					EraseLogs();
 					Reply(VarioResponse.OK);
 					break;
 				case VarioCommand.ERASE_TRACKS:
@@ -184,6 +178,14 @@ namespace CalroVio.Stubs
 			report[report[3]] = summed.Checksum();
 			BitConverter.GetBytes(++packetCounter).CopyTo(report, ReportLength - 2);
 			replies.Add(report);
+		}
+
+		private void EraseLogs()
+		{
+			for (int i = 0; i < LogSlots; i++)
+			{
+				logs[i] = Erased(VarioLog.PayloadSize);
+			}
 		}
 
 		private static byte[] Erased(int length)
