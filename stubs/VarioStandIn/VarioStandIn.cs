@@ -87,9 +87,7 @@ namespace CalroVio.Stubs
 			byte[] report = new byte[count];
 			Array.Copy(buffer, offset, report, 0, count);
 			int checksumOffset = report[3];
-			byte[] summed = new byte[checksumOffset];
-			Array.Copy(report, summed, checksumOffset);
-			if (report[1] != 0x24 || checksumOffset < 4 || checksumOffset >= count || summed.Checksum() != report[checksumOffset])
+			if (report[1] != 0x24 || checksumOffset < 4 || checksumOffset >= count || report[..checksumOffset].Checksum() != report[checksumOffset])
 			{
 				RejectedReports++;
 				return;
@@ -173,9 +171,7 @@ namespace CalroVio.Stubs
 			report[2] = (byte)response;
 			report[3] = (byte)(4 + payload.Length);
 			payload.CopyTo(report, 4);
-			byte[] summed = new byte[report[3]];
-			Array.Copy(report, summed, summed.Length);
-			report[report[3]] = summed.Checksum();
+			report[report[3]] = report[..report[3]].Checksum();
 			BitConverter.GetBytes(++packetCounter).CopyTo(report, ReportLength - 2);
 			replies.Add(report);
 		}
