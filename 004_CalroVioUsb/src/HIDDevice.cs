@@ -7,8 +7,10 @@ namespace CalroVio.Usb
 {
 	/// <summary>
 	/// A USB HID device found by vendor and product id. Once attached, input reports are read on
-	/// a background thread and handed to OnDataReceived; when reading fails (the device was
-	/// unplugged) the device is detached and OnDeviceRemoved raises DeviceRemoved.
+	/// a background thread and handed to OnDataReceived on that thread; when reading fails (the
+	/// device was unplugged) the device is detached and OnDeviceRemoved raises DeviceRemoved
+	/// through the SynchronizationContext of the thread that attached it, or on the reader
+	/// thread where that thread had none.
 	/// </summary>
 	public class HIDDevice
 	{
@@ -16,6 +18,7 @@ namespace CalroVio.Usb
 		private readonly int vendorId;
 		private readonly int productId;
 		private int inputReportLength;
+		private SynchronizationContext attachingContext;
 		protected Stream fileStream;
 		#endregion
 
@@ -69,6 +72,7 @@ namespace CalroVio.Usb
 			OutputReportLength = outputReportLength;
 			this.inputReportLength = inputReportLength;
 			IsAttached = true;
+			attachingContext = SynchronizationContext.Current;
 			new Thread(ReadReports) { IsBackground = true, Name = "HID reader" }.Start(stream);
 			if (DeviceAttached != null)
 			{
@@ -98,7 +102,14 @@ namespace CalroVio.Usb
 			}
 			stream.Dispose();
 			IsAttached = false;
-			OnDeviceRemoved();
+			if (attachingContext != null)
+			{
+				attachingContext.Post(delegate { OnDeviceRemoved(); }, null);
+			}
+			else
+			{
+				OnDeviceRemoved();
+			}
 		}
 
 		protected virtual void OnDataReceived(byte[] data)

@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Threading;
 using System.Threading.Tasks;
 using CalroVio.Shared;
 using CalroVio.Shared.Extensions;
@@ -14,6 +15,18 @@ namespace CalroVio.Tests
 	public class FeedableVario : VarioDevice
 	{
 		public void Feed(byte[] report) { OnDataReceived(report); }
+	}
+
+	/// <summary>A context that runs what it is posted at once and counts it.</summary>
+	class CountingContext : SynchronizationContext
+	{
+		public int Posted;
+
+		public override void Post(SendOrPostCallback callback, object state)
+		{
+			Interlocked.Increment(ref Posted);
+			callback(state);
+		}
 	}
 
 	public class UsbTests
@@ -320,13 +333,28 @@ namespace CalroVio.Tests
 		}
 
 		[Fact]
-		public async Task AnUnplugRaisesDeviceRemoved()
+		public async Task AnUnplugRaisesDeviceRemovedThroughTheAttachingThreadsContext()
 		{
 			var standIn = new VarioStandIn();
-			var vario = await Connect(standIn);
+			var context = new CountingContext();
+			var testContext = SynchronizationContext.Current;
+			SynchronizationContext.SetSynchronizationContext(context);
+			FeedableVario vario;
+			try
+			{
+				vario = Attach(standIn);
+			}
+			finally
+			{
+				SynchronizationContext.SetSynchronizationContext(testContext);
+			}
+			var initialized = Next(h => vario.VarioInitialzied += h);
+			vario.InitializeVario();
+			await initialized;
 			var removed = Next(h => vario.DeviceRemoved += h);
 			standIn.Dispose();
 			await removed;
+			Assert.Equal(1, context.Posted);
 			Assert.False(vario.IsAttached);
 			Assert.False(vario.IsInitialized);
 			vario.ReadLog(0);
