@@ -8,17 +8,17 @@ namespace CalroVio.Model.Welcome
 
         public WelcomePlugInModel()
         {
-            // The handler is hooked to the app model but does nothing, so attaching the device
-            // does not refresh the continue command by itself.
+            // The handler refreshes the continue command when the app model or its device model
+            // (attach and removal) changes.
             ModelLocator.Instance.AppViewModel.PropertyChanged += new System.ComponentModel.PropertyChangedEventHandler(AppViewModel_PropertyChanged);
+            ModelLocator.Instance.AppViewModel.DeviceModel.PropertyChanged += new System.ComponentModel.PropertyChangedEventHandler(AppViewModel_PropertyChanged);
         }
 
         private bool _IsUserAnExpert;
 
         void AppViewModel_PropertyChanged(object sender, System.ComponentModel.PropertyChangedEventArgs e)
         {
-           
-
+            this.ContinueCommand.RaiseCanExecuteChanged();
         }
 
         public override bool ContinueCommandValidate( object param )
