@@ -65,10 +65,7 @@ namespace CalroVio.Usb
 		Medium = 2,
 		High = 3
 	}
-}
 
-namespace CalroVio.Usb
-{
 	/// <summary>
 	/// A track entry, one each track interval: TrackEntrySize (3) bytes holding the altitude in
 	/// centimetres, unsigned little-endian, as the realtime altitude.

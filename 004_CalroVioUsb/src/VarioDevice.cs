@@ -34,7 +34,7 @@ namespace CalroVio.Usb
 
 		#region constants
 		private byte _trackPayloadSize = 57;
-		private byte _trackEntrySize = 3;
+		private byte _trackEntrySize = TrackEntry.Size;
 		internal const int VENDOR_ID = 9207;
 		internal const int PRODUCT_ID = 1;
 		internal const byte SET_MAGIC = 0x24;
