@@ -77,13 +77,17 @@ namespace CalroVio.Controls
 
         void  popupContainer_Closed(object sender, RoutedEventArgs e)
          {
-            popupContainer.Closed -= new RoutedEventHandler(popupContainer_Closed);            
+            // The sender is the container that closed; when the popup was opened again during
+            // the closing animation, popupContainer is already the new one and stays.
+            PopupContainer closedContainer = (PopupContainer)sender;
+            closedContainer.Closed -= new RoutedEventHandler(popupContainer_Closed);            
             // Detaching the content lets the same PopupContent be placed in a new container next
             // time.
-            popupContainer.Content = null;
+            closedContainer.Content = null;
 
-            rootContent.Children.Remove(popupContainer);
-            popupContainer = null;
+            rootContent.Children.Remove(closedContainer);
+            if (popupContainer == closedContainer)
+                popupContainer = null;
         }
 
         protected void DisplayPopup()
@@ -97,8 +101,9 @@ namespace CalroVio.Controls
             FrameworkElement targetElement;
 
             if (PopupTarget == null) {
-                this.Measure(new Size(double.PositiveInfinity, double.PositiveInfinity));
-                width = this.DesiredSize.Width;
+                // Uses this control's own Width, NaN (sized to the content) unless set: the
+                // control is collapsed, so measuring it would give zero.
+                width = this.Width;
                 targetElement = this.Parent as FrameworkElement;
             }  else {
                 // Uses the target's Width, which is NaN unless set explicitly.
@@ -106,6 +111,10 @@ namespace CalroVio.Controls
                 targetElement = PopupTarget;
             }            
             
+
+            // A container still playing its closing animation gives the content up to the new one.
+            if (popupContainer != null)
+                popupContainer.Content = null;
 
             popupContainer = new PopupContainer();                       
             popupContainer.Content = PopupContent;

@@ -19,6 +19,13 @@ namespace CalroVio.Controls
         public GraphScrubberPlotArea()
         {
             DefaultStyleKey = typeof(GraphScrubberPlotArea);
+            // The step between points comes from ActualWidth, so a new size redraws the graph.
+            SizeChanged += new SizeChangedEventHandler(GraphScrubberPlotArea_SizeChanged);
+        }
+
+        void GraphScrubberPlotArea_SizeChanged(object sender, SizeChangedEventArgs e)
+        {
+            UpdateGraph();
         }
 
         /// <summary>
@@ -133,9 +140,11 @@ namespace CalroVio.Controls
                 }
 
 
-                // min - max is zero or negative; it is zero when all values are equal, and the
-                // division then gives NaN or infinity.
+                // min - max is zero or negative; when all values are equal it is taken as -1, so
+                // the flat line is drawn at the bottom, where min is drawn.
                 double range = min - max;
+                if (range == 0)
+                    range = -1;
 
                 GeometryGroup group = new GeometryGroup();
                 

@@ -146,11 +146,17 @@ namespace CalroVio.Controls
             // moving.
             double right = this.Margin.Right+(xoff*-1);
 
-            if (left < 0)
+            // At an edge the window stops: the overshoot is taken back from the other margin too,
+            // so the width stays the same.
+            if (left < 0) {
+                right += left;
                 left = 0;
+            }
 
-            if (right < 0) 
+            if (right < 0) {
+                left += right;
                 right= 0;
+            }
 
             
             // When pinned to the left edge, the right margin gives way; otherwise the window is

@@ -32,16 +32,17 @@ namespace CalroVio.Controls
         {            
             if (closingState != null) {
                 
-                // Hooked before the state change so completion is not missed; it is unhooked in
-                // the handler so repeated closes do not stack.
+                // Hooked before the state change so completion is not missed; unhooked first and
+                // in the handler, so repeated closes do not stack.
+                closingState.Storyboard.Completed -= new EventHandler(Storyboard_Completed);
                 closingState.Storyboard.Completed += new EventHandler(Storyboard_Completed);
                 VisualStateManager.GoToState(this, "Closed", true);
             } else {
 
                 if (Closed != null)
                 {
-                    // The sender is always null for these events.
-                    Closed(null, new RoutedEventArgs());
+                    // The sender of Closed is this container; Opened's is null.
+                    Closed(this, new RoutedEventArgs());
                 }
             }            
         }
@@ -51,7 +52,7 @@ namespace CalroVio.Controls
             closingState.Storyboard.Completed -= new EventHandler(Storyboard_Completed);
 
             if (Closed != null)            
-                Closed(null, new RoutedEventArgs());                        
+                Closed(this, new RoutedEventArgs());                        
         }
 
         void Storyboard_OpenCompleted(object sender, EventArgs e)

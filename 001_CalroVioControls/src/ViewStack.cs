@@ -8,7 +8,7 @@ namespace CalroVio.Controls
 	using CustomControls.Events;
 
 	/// <summary>
-	/// Shows exactly one child at a time, the one at SelectedIndex; every other child is collapsed.
+	/// Shows one child at a time, the one at SelectedIndex (none at -1); every other child is collapsed.
 	/// </summary>
 	public class ViewStack : ItemsControl
 	{
@@ -45,20 +45,21 @@ namespace CalroVio.Controls
 
 			set
 			{
-				// A null value fails the Contains test and reaches the else branch.
+				// A null value fails the Contains test and reaches the else branch, where it is
+				// named by the empty string.
 				if (value != null && Items.Contains(value))
 				{
 					SetValue(SelectedChildProperty, value);
 				}
 				else
 				{
-					if (!value.Name.Equals(""))
+					if (value != null && !value.Name.Equals(""))
 					{						
 						throw new Exception("Control '" + value.Name + "' is not a child of the ViewStack.");
 					}
 					else
 					{
-						throw new Exception("Control '" + value.ToString() + "' is not a child of the ViewStack.");
+						throw new Exception("Control '" + value + "' is not a child of the ViewStack.");
 					}
 				}
 			}
@@ -71,21 +72,15 @@ namespace CalroVio.Controls
 			set
 			{
 				// Before Loaded any index is stored unchecked, since children may not be added
-				// yet; it is applied once loaded.
-				if ((value >= 0 && value < Items.Count) || !IsLoaded)
+				// yet; it is applied once loaded. -1 selects no child.
+				if ((value >= -1 && value < Items.Count) || !IsLoaded)
 				{
 					ViewStackChangedEventArgs tmp = new ViewStackChangedEventArgs(SelectedIndex, value);
 					if (tmp.OldIndex != tmp.NewIndex && IsLoaded)
 					{
-						// Changed is raised without a null check; the empty catch also swallows
-						// the null-reference error when nobody subscribes, and any subscriber
-						// exception.
-						try
+						if (Changed != null)
 						{
 							Changed(this, tmp);								
-						}
-						catch (Exception)
-						{
 						}
 					}
 
@@ -96,7 +91,7 @@ namespace CalroVio.Controls
 				// stored value stays unchanged.
 				if (IsLoaded)
 				{
-					if (value < 0 || value >= Items.Count)
+					if (value < -1 || value >= Items.Count)
 					{
 						throw new Exception("Child with index " + value + " does not exist.");
 					}
@@ -158,9 +153,10 @@ namespace CalroVio.Controls
 					}
 				}
 
-				// Inserting at or before the selection shifts it right so the same child stays
-				// shown: selection 2 with 1 item inserted at 0 becomes 3.
-				if (IsLoaded && e.NewStartingIndex <= SelectedIndex)
+				// Inserting at or before the selection of a stack that had children shifts it right
+				// so the same child stays shown: selection 2 with 1 item inserted at 0 becomes 3.
+				// A replace moves no child.
+				if (IsLoaded && e.Action == NotifyCollectionChangedAction.Add && e.NewStartingIndex <= SelectedIndex && Items.Count > e.NewItems.Count)
 				{
 					SelectedIndex += e.NewItems.Count;
 				}
@@ -171,10 +167,15 @@ namespace CalroVio.Controls
 			else if (e.Action == NotifyCollectionChangedAction.Remove)
 			{
 				// Removing the selected child selects the one before it; removing child 0 gives
-				// -1.
+				// -1. Removing one before the selection shifts it left, so the same child stays
+				// shown.
 				if (e.OldStartingIndex == SelectedIndex)
 				{
 					SelectedIndex = e.OldStartingIndex - 1;
+				}
+				else if (e.OldStartingIndex < SelectedIndex)
+				{
+					SelectedIndex -= e.OldItems.Count;
 				}
 
 				base.OnItemsChanged(e);
