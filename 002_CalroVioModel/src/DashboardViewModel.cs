@@ -105,7 +105,16 @@ namespace CalroVio.Model
                     }
                     else if ( transferMode == DashboardTransferMode.Tracks )
                     {
-                        DeviceModel.Device.ContinueReadingTrackData();
+                        // A flight whose tracks were completed while paused is followed by the
+                        // next flight.
+                        if ( DownloadedFlightCollection[ flightIndex ].IsDownloaded )
+                        {
+                            OnDownloadNextFlightTracks();
+                        }
+                        else
+                        {
+                            DeviceModel.Device.ContinueReadingTrackData();
+                        }
                     }
                 }
                 else
@@ -185,8 +194,7 @@ namespace CalroVio.Model
                     downloadedFlight.IsDownloaded = true;
                     downloadedFlight.Flight.Save(); //update TracksDownladed now thad data is saved
 
-                    // When paused, the next flight is not started; only track reading is picked up
-                    // again on resume, so a pause between flights stops the chain.
+                    // When paused, the next flight is not started here; Resume starts it.
                     if ( isPaused == false )
                     {
                         OnDownloadNextFlightTracks();
@@ -391,6 +399,10 @@ namespace CalroVio.Model
             // The first flight is read with no size check, and an empty list throws here; the
             // flights after it go through IsTrackSizeValid.
             var flight = DownloadedFlightCollection[ flightIndex ];
+            // As for the flights after it, a run starts with no bytes, and the flight counts as
+            // downloaded again only once they are complete.
+            flight.Tracks = new List<byte>();
+            flight.IsDownloaded = false;
 
             DeviceModel.Device.ReadTracks( new VarioLog() { TrackPoints = ( int )flight.Flight.TrackPoints, TrackAddress = ( uint )flight.Flight.TrackAddress } );
         }
@@ -405,8 +417,9 @@ namespace CalroVio.Model
             {
                 var flight = DownloadedFlightCollection[ flightIndex ];
                 // The track buffer is reset so a retried flight does not add new bytes onto old
-                // ones.
+                // ones, and the flight counts as downloaded only once they are complete.
                 flight.Tracks = new List<byte>();
+                flight.IsDownloaded = false;
 
                 if ( DeviceModel.Device.IsTrackSizeValid( ( int )flight.Flight.TrackPoints, ( int )flight.Flight.TrackAddress ) )
                 {
@@ -420,6 +433,11 @@ namespace CalroVio.Model
                     Flights.AddSafe( new DashboardFlight() { Flight = flight.Flight } );
                     Logging.Log( String.Format( "Found Invalid Flight log at {0} with {1} points", flight.Flight.TrackAddress, flight.Flight.TrackPoints ) );
                 }
+            }
+            else
+            {
+                // Every flight is done, so a resume has nothing to pick up.
+                transferMode = DashboardTransferMode.None;
             }
         }
         

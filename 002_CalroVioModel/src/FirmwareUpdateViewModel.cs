@@ -44,12 +44,12 @@ namespace CalroVio.Model
 
 
         /// <summary>
-        /// Nothing happens if no item is selected or its file is gone. The copy uses drive, so it
-        /// needs a drive found by the search first.
+        /// Nothing happens if no item is selected, its file is gone or the search has found no
+        /// drive to copy it to.
         /// </summary>
         protected void OnBeginUpdate()
         {
-            if ( SelectedFirmwareItem != null && File.Exists( SelectedFirmwareItem.FileName ) )
+            if ( SelectedFirmwareItem != null && File.Exists( SelectedFirmwareItem.FileName ) && drive != null )
             {
                 // The device expects the image under a fixed name at the drive root. Any old copy
                 // is deleted first, because File.Copy without overwrite throws when the target
@@ -98,7 +98,9 @@ namespace CalroVio.Model
             {
 
                 // Polling every two seconds goes on until a drive with the label appears. Each
-                // call that fails to find one makes a new timer.
+                // call that fails to find one makes a new timer, stopping the one before it.
+                if ( findDriveTimer != null )
+                    findDriveTimer.Stop();
                 findDriveTimer = new DispatcherTimer();
                 findDriveTimer.Interval = new TimeSpan( 0, 0, 0, 2 );
                 findDriveTimer.Tick += new EventHandler( findDriveTimer_Tick );
@@ -159,8 +161,8 @@ namespace CalroVio.Model
 
                     double dVer = -1;
                     // TryParse sets dVer to 0 on failure, not -1, so a file with no version gets
-                    // 0. The parse follows the current culture's decimal separator.
-                    double.TryParse( ver, out dVer );
+                    // 0. The version's decimal separator is a point, whatever the culture.
+                    double.TryParse( ver, System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out dVer );
 
                     fi.Version = dVer;
                     fi.FileName = file;

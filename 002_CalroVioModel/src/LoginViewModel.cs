@@ -57,12 +57,13 @@ namespace CalroVio.Model
 
         #region Methods        
         /// <summary>
-        /// Each call adds another Completed handler to the shared client, so repeated logins call
-        /// the handler once per earlier attempt.
+        /// Each call hooks the Completed handler to the shared client once, taking off the one an
+        /// earlier attempt hooked, so the handler runs once per reply.
         /// </summary>
         public void OnLogin(object param)
         {
             this.Message = "Logging in...";
+            ServiceManager.authenticationClient.AuthenticateUserCompleted -= new EventHandler<AuthenticateUserCompletedEventArgs>(authenticationClient_AuthenticateUserCompleted);
             ServiceManager.authenticationClient.AuthenticateUserCompleted += new EventHandler<AuthenticateUserCompletedEventArgs>(authenticationClient_AuthenticateUserCompleted);
 
             // This call is asynchronous. The reply arrives later through the Completed event, whose

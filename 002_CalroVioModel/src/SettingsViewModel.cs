@@ -475,8 +475,8 @@ namespace CalroVio.Model
         }
 
         /// <summary>
-        /// Only bits 1 to 16 are built. Any other bits held in oflags are not included in the byte
-        /// written.
+        /// Bits 1 to 16 are built from the settings; the other bits of oflags, as read from the
+        /// device, are written back unchanged.
         /// </summary>
         protected void OnSaveSettings()
         {
@@ -491,7 +491,7 @@ namespace CalroVio.Model
             options.SinkThreshold = this.SinkThreshold;
             options.Volume = this.Volume;
 
-            byte flags = 0;
+            byte flags = (byte)(oflags & ~31);
 
             if (this.ClimbTone == ClimbTone.Chirp) flags |= 1;
 
