@@ -93,8 +93,10 @@ namespace CalroVio.Usb
 		protected override void OnDeviceRemoved()
 		{
 			base.OnDeviceRemoved();
-			// After removal the device must be initialized again before replies are dispatched.
+			// After removal the device must be initialized again before replies are dispatched, and
+			// no reply is awaited any more.
 			IsInitialized = false;
+			_responsePending = false;
 		}
 
 		protected override void OnDataReceived(byte[] data)
@@ -451,7 +453,8 @@ namespace CalroVio.Usb
 		/// Call after each TrackReceived. On success it advances the point count by the bytes just
 		/// read divided by 3 and the address by those bytes. It then requests min(remaining bytes,
 		/// 57), and only while points remain. After an error it re-requests the same address and
-		/// size. Example: 50 points = 150 bytes are read as 57, 57 and 36.
+		/// size. Example: 50 points = 150 bytes are read as 57, 57 and 36. Returns false when it
+		/// requested more, true when the track is complete.
 		/// </summary>
 		public bool ContinueReadingTrackData()
 		{
@@ -470,6 +473,7 @@ namespace CalroVio.Usb
 				if (_tracksReceived < _trackCount)
 				{
 					SendCommand(VarioCommand.READ_TRACK, data.ToArray());
+					isFinished = false;
 				}
 
 			}
@@ -479,6 +483,7 @@ namespace CalroVio.Usb
 				List<byte> data = new List<byte>(BinaryUtility.BytesFromUInt(_currentTrackAddress));
 				data.Add(_bytesRequested);
 				SendCommand(VarioCommand.READ_TRACK, data.ToArray());
+				isFinished = false;
 			}
 
 			return isFinished;
@@ -547,7 +552,8 @@ namespace CalroVio.Usb
 					command1[OutputReportLength - 1] = packetCounterBytes[1];
 					cmd.CopyTo(command1, 0);
 					// lastCommand and the pending flag are set before the write so the reply is
-					// matched to this command and further sends are refused until it arrives.
+					// matched to this command and further sends are refused until it arrives (or
+					// the write fails, or the device is removed).
 					lastCommand = command;
                     CalroVio.Shared.Logging.LogMessage("PENDING: " + command);
 					_responsePending = true;
@@ -559,6 +565,7 @@ namespace CalroVio.Usb
 				}
 				catch (Exception)
 				{
+					_responsePending = false;
 					if (VarioError != null)
 					{
 						// Sender is null for a write failure, unlike device-reported errors.

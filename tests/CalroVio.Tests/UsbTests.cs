@@ -315,13 +315,23 @@ namespace CalroVio.Tests
 		}
 
 		[Fact]
-		public void ASecondCommandWhileOneIsPendingThrows()
+		public async Task ASecondCommandWhileOneIsPendingThrowsButAFailedWriteLeavesNoneOutstanding()
 		{
 			using var silent = new SilentStandIn();
 			var vario = Attach(silent);
 			vario.ReadLog(0);
 			var error = Assert.Throws<Exception>(() => vario.ReadLog(1));
 			Assert.Contains("READ_LOG command has not completed", error.Message);
+
+			using var failing = new FirstWriteFailsStandIn();
+			vario = Attach(failing);
+			var usbError = Next<VarioResponseEventArgs>(h => vario.VarioError += new VarioResponseEventHandler(h));
+			vario.InitializeVario();
+			Assert.Equal("USB Error", (await usbError).Message);
+			Assert.False(vario.IsResponsePending);
+			var initialized = Next(h => vario.VarioInitialzied += h);
+			vario.InitializeVario();
+			await initialized;
 		}
 
 		[Fact]
@@ -333,9 +343,9 @@ namespace CalroVio.Tests
 		}
 
 		[Fact]
-		public async Task AnUnplugRaisesDeviceRemovedThroughTheAttachingThreadsContext()
+		public async Task AnUnplugRaisesDeviceRemovedThroughTheAttachingThreadsContextAndEndsAPendingCommand()
 		{
-			var standIn = new VarioStandIn();
+			var standIn = new SilentStandIn();
 			var context = new CountingContext();
 			var testContext = SynchronizationContext.Current;
 			SynchronizationContext.SetSynchronizationContext(context);
@@ -348,9 +358,9 @@ namespace CalroVio.Tests
 			{
 				SynchronizationContext.SetSynchronizationContext(testContext);
 			}
-			var initialized = Next(h => vario.VarioInitialzied += h);
 			vario.InitializeVario();
-			await initialized;
+			vario.Feed(Reply(VarioResponse.INITIALIZED, 1));
+			vario.ReadLog(0);
 			var removed = Next(h => vario.DeviceRemoved += h);
 			standIn.Dispose();
 			await removed;
@@ -406,5 +416,21 @@ namespace CalroVio.Tests
 	public class SilentStandIn : VarioStandIn
 	{
 		public override void Write(byte[] buffer, int offset, int count) { }
+	}
+
+	/// <summary>A device whose first report written fails, as when the USB link drops.</summary>
+	public class FirstWriteFailsStandIn : VarioStandIn
+	{
+		bool failed;
+
+		public override void Write(byte[] buffer, int offset, int count)
+		{
+			if (!failed)
+			{
+				failed = true;
+				throw new IOException("The write failed.");
+			}
+			base.Write(buffer, offset, count);
+		}
 	}
 }
