@@ -43,8 +43,8 @@ namespace CalroVio.Host
         private void StartDeviceLogging()
         {
             // Only the exact value "1" turns on packet logging; a missing DebugLogging setting
-            // makes ToString throw during startup.
-            if (ConfigurationManager.AppSettings["DebugLogging"].ToString() == "1")
+            // leaves it off.
+            if (ConfigurationManager.AppSettings["DebugLogging"] == "1")
             {
                 DeviceController.VarioDevice.ReceivingVarioData += new VarioResponseEventHandler(Device_ReceivingVarioData);
                 DeviceController.VarioDevice.VarioCommandSent += new VarioCommandEventHandler(Device_VarioCommandSent);

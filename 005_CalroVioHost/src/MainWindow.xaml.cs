@@ -45,8 +45,8 @@ namespace CalroVio.Host
         protected void ShowFirstView()
         {
             // Only the exact string "1" selects the welcome view; any other value shows the
-            // application view. A missing FirstRun setting makes ToString throw here.
-            if (ConfigurationManager.AppSettings["FirstRun"].ToString() == "1")
+            // application view, as it does when the FirstRun setting is missing.
+            if (ConfigurationManager.AppSettings["FirstRun"] == "1")
                 ViewContainer.ShowView("WelcomeView",new WelcomeViewModel());
             else
                 ViewContainer.ShowView("ApplicationView", null);
