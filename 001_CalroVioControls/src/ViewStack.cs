@@ -8,7 +8,8 @@ namespace CalroVio.Controls
 	using CustomControls.Events;
 
 	/// <summary>
-	/// Shows one child at a time, the one at SelectedIndex (none at -1); every other child is collapsed.
+	/// Shows one child at a time, the one at SelectedIndex (none at -1); every other child is
+	/// collapsed.
 	/// </summary>
 	public class ViewStack : ItemsControl
 	{
