@@ -37,15 +37,15 @@ namespace CalroVio.Controls
             UpdateStates(true);
         }
 
-        public void UpdateStates(bool transistions)
+        public void UpdateStates(bool useTransitions)
         {
             if (!IsEnabled)
             {
-                VisualStateManager.GoToState(this, "Disabled", transistions);
+                VisualStateManager.GoToState(this, "Disabled", useTransitions);
             }
             else
             {                
-                VisualStateManager.GoToState(this, "Normal", transistions);
+                VisualStateManager.GoToState(this, "Normal", useTransitions);
             }
         }  
     }

@@ -20,7 +20,7 @@ namespace CalroVio.Controls
 
 		private PropertyWatcher minimumWatcher;
 
-		private PropertyWatcher valueWathcer;
+		private PropertyWatcher valueWatcher;
 
 		#endregion Fields
 
@@ -33,11 +33,11 @@ namespace CalroVio.Controls
 			this.DefaultStyleKey = typeof(Slider);
 			// Slider has no per-property change events here, so each watcher binds to one property
 			// and reports when it changes.
-			valueWathcer = new PropertyWatcher(this, "Value");
+			valueWatcher = new PropertyWatcher(this, "Value");
 			minimumWatcher = new PropertyWatcher(this, "Minimum");
 			maximumWatcher = new PropertyWatcher(this, "Maximum");
 
-			valueWathcer.PropertyChanged += new PropertyChangedEventHandler(valueWathcer_PropertyChanged);
+			valueWatcher.PropertyChanged += new PropertyChangedEventHandler(valueWatcher_PropertyChanged);
 			minimumWatcher.PropertyChanged += new PropertyChangedEventHandler(minimumWatcher_PropertyChanged);
 			maximumWatcher.PropertyChanged += new PropertyChangedEventHandler(maximumWatcher_PropertyChanged);
 
@@ -101,7 +101,7 @@ namespace CalroVio.Controls
 			ValueFormatted = String.Format("{0:0.#}{1}", Value, Units);
 		}
 
-		private void valueWathcer_PropertyChanged(object sender, PropertyChangedEventArgs e)
+		private void valueWatcher_PropertyChanged(object sender, PropertyChangedEventArgs e)
 		{
 			ValueFormatted = String.Format("{0:0.#}{1}", Value, Units);
 		}

@@ -45,7 +45,7 @@ namespace CalroVio.Model
             DeviceModel.Device.ProcessInvalidLogs = true;
             DeviceModel.Device.LogReceived += new VarioLogEventHandler( Device_VarioLogReceived );
             DeviceModel.Device.TrackReceived += new VarioTrackEventHandler( Device_TrackReceived );
-            DeviceModel.Device.VarioInitialzied += new EventHandler( Device_VarioInitialzied );
+            DeviceModel.Device.VarioInitialized += new EventHandler( Device_VarioInitialized );
 
             //Flights
             var flights = Flight.All();
@@ -228,11 +228,11 @@ namespace CalroVio.Model
 
 
 
-        void Device_VarioInitialzied( object sender, EventArgs e )
+        void Device_VarioInitialized( object sender, EventArgs e )
         {
             UpdateDownloadStatus();
 
-            Logging.LogMessage( "Device_VarioInitialzied -  OnReadAllLogs();" );
+            Logging.LogMessage( "Device_VarioInitialized -  OnReadAllLogs();" );
 
             if ( ModelLocator.Instance.AppViewModel.CurrentView == CurrentView.Dashboard )
             {

@@ -77,7 +77,7 @@ namespace CalroVio.Model
             // later removal starts a new search.
             if ( !DeviceModel.IsDeviceAttached )
             {
-                BeingDriveSearch();
+                BeginDriveSearch();
             }
 
             DeviceModel.Device.DeviceRemoved += new EventHandler( Device_DeviceRemoved );
@@ -86,10 +86,10 @@ namespace CalroVio.Model
 
         void Device_DeviceRemoved( object sender, EventArgs e )
         {
-            BeingDriveSearch();
+            BeginDriveSearch();
         }
 
-        protected void BeingDriveSearch()
+        protected void BeginDriveSearch()
         {
 
             drive = FindDriveByLabel( CALROVIO_VOLUME_LABEL );

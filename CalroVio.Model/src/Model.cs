@@ -15,7 +15,7 @@ namespace CalroVio.Model
         #region Constructors and Destructors
         public Model()
         {
-            this.OnInitalize();
+            this.OnInitialize();
         }
         #endregion
 
@@ -24,7 +24,7 @@ namespace CalroVio.Model
         /// This runs from the base constructor, before any subclass constructor body, so an
         /// override must not depend on fields that a derived constructor sets.
         /// </summary>
-        protected virtual void OnInitalize()
+        protected virtual void OnInitialize()
         {
             this.PropertyChanged += new PropertyChangedEventHandler(this.OnPropertyChanged);
         }

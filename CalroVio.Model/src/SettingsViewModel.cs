@@ -354,15 +354,14 @@ namespace CalroVio.Model
             // Handle VarioOptions received event
             DeviceModel.Device.VarioOptionsReceived += new VarioOptionsEvent(Device_VarioOptionsReceived);
 
-            // This event name is spelled as the device class declares it.
-            DeviceModel.Device.VarioInitialzied += new EventHandler(Device_VarioInitialzied);
+            DeviceModel.Device.VarioInitialized += new EventHandler(Device_VarioInitialized);
         }
 
         /// <summary>
         /// Settings load when the vario finishes initializing, but only if the settings view is
         /// already showing. Otherwise they load when the refresh command runs.
         /// </summary>
-        void Device_VarioInitialzied(object sender, EventArgs e)
+        void Device_VarioInitialized(object sender, EventArgs e)
         {
             // If settings screen is already showing, get settings
             if (ModelLocator.Instance.AppViewModel.CurrentView == CurrentView.Settings)

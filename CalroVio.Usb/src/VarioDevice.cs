@@ -45,7 +45,7 @@ namespace CalroVio.Usb
 		#endregion
 
 		#region events
-		public event EventHandler VarioInitialzied;
+		public event EventHandler VarioInitialized;
 		public event EventHandler EraseFlightsCompleted;
 		public event EventHandler EraseTracksCompleted;
 		public event EventHandler SetFactoryDefaultsCompleted;
@@ -121,7 +121,7 @@ namespace CalroVio.Usb
 					VarioResponse r = (VarioResponse)data[2];
 					// Dispatch follows the response expected for lastCommand, not the code
 					// received. hasErrors marks a mismatch.
-					VarioResponse expectedResonse = GetExpectedResponse();
+					VarioResponse expectedResponse = GetExpectedResponse();
 					//for write_rtc opt,track we need to look for ok to notify app
 					//we get an init response even if user did not initiaze it in some scenarios
 					if (VarioResponse.INITIALIZED == r)
@@ -132,8 +132,8 @@ namespace CalroVio.Usb
 					{
 						if (IsInitialized)
 						{
-							bool hasErrors = expectedResonse == r ? false : true;
-							switch (expectedResonse)
+							bool hasErrors = expectedResponse == r ? false : true;
+							switch (expectedResponse)
 							{
 								case VarioResponse.LOG:
 									OnReadLog(data, r, hasErrors);
@@ -162,7 +162,7 @@ namespace CalroVio.Usb
 							{
 								OnVarioError(data);
 							}
-							expectedResonse = VarioResponse.TIMING;
+							expectedResponse = VarioResponse.TIMING;
 
 						}//if initialized
 					}
@@ -246,9 +246,9 @@ namespace CalroVio.Usb
 		protected void OnVarioInitialized()
 		{
 			IsInitialized = true;
-			if (VarioInitialzied != null)
+			if (VarioInitialized != null)
 			{
-				VarioInitialzied(this, new EventArgs());
+				VarioInitialized(this, new EventArgs());
 			}
 		}
 
@@ -501,7 +501,7 @@ namespace CalroVio.Usb
 			return trackLogData;
 		}
 
-		public void EnableRelatime()
+		public void EnableRealtime()
 		{
 			SendCommand(VarioCommand.REALTIME_DATA);
 		}

@@ -43,7 +43,7 @@ namespace CalroVio.Tests
 		internal static async Task<FeedableVario> Connect(VarioStandIn standIn)
 		{
 			var vario = Attach(standIn);
-			var initialized = Next(h => vario.VarioInitialzied += h);
+			var initialized = Next(h => vario.VarioInitialized += h);
 			vario.InitializeVario();
 			await initialized;
 			return vario;
@@ -85,7 +85,7 @@ namespace CalroVio.Tests
 			Assert.True(vario.IsAttached);
 			Assert.False(vario.IsInitialized);
 
-			var initialized = Next(h => vario.VarioInitialzied += h);
+			var initialized = Next(h => vario.VarioInitialized += h);
 			vario.InitializeVario();
 			await initialized;
 			Assert.True(vario.IsInitialized);
@@ -231,7 +231,7 @@ namespace CalroVio.Tests
 			var vario = await Connect(standIn);
 
 			var reply = Next(h => vario.ReceivedVarioData += h);
-			vario.EnableRelatime();
+			vario.EnableRealtime();
 			await reply;
 			Assert.Equal(0xABCDEF, vario.Altitude);
 			Assert.Equal(-123, vario.ClimbRate);
@@ -329,7 +329,7 @@ namespace CalroVio.Tests
 			vario.InitializeVario();
 			Assert.Equal("USB Error", (await usbError).Message);
 			Assert.False(vario.IsResponsePending);
-			var initialized = Next(h => vario.VarioInitialzied += h);
+			var initialized = Next(h => vario.VarioInitialized += h);
 			vario.InitializeVario();
 			await initialized;
 		}
