@@ -105,7 +105,7 @@ namespace CalroVio.Usb
 			// The last two bytes carry the device's packet counter. A packet with the same counter
 			// as the previous one is a repeat and is ignored.
 			ushort count = BinaryUtility.BytesToUShort(data[data.Length - 2], data[data.Length - 1]);
-			bool sameRec = receivedPacketCounter == count ? true : false;
+			bool sameRec = receivedPacketCounter == count;
 			receivedPacketCounter = count;
 			if (!sameRec && IsAttached)
 			{
@@ -132,7 +132,7 @@ namespace CalroVio.Usb
 					{
 						if (IsInitialized)
 						{
-							bool hasErrors = expectedResponse == r ? false : true;
+							bool hasErrors = expectedResponse != r;
 							switch (expectedResponse)
 							{
 								case VarioResponse.LOG:
@@ -216,8 +216,7 @@ namespace CalroVio.Usb
 
 		protected bool IsError(VarioResponse response)
 		{
-			bool _isError = false;
-			return _isError;
+			return false;
 		}
 
 		protected void OnRealtimeData(byte[] data)
@@ -286,13 +285,13 @@ namespace CalroVio.Usb
 			SendCommand(VarioCommand.READ_LOG, (byte)index);
 		}
 
-		protected void OnReadLog(byte[] data, VarioResponse actualResponse, bool HasErrors)
+		protected void OnReadLog(byte[] data, VarioResponse actualResponse, bool hasErrors)
 		{
             try
             {
                 VarioLog log = new VarioLog(data);
                 //01/01/1900,-1,-1,-1,-1,-1
-                bool isInValid = log.StartTime == DateTime.MinValue 
+                bool isInvalid = log.StartTime == DateTime.MinValue 
                     || log.EndAltitude == -1
                     && log.EndAltitude == -1
                     && log.MaxAltitude == -1
@@ -306,11 +305,11 @@ namespace CalroVio.Usb
                     && log.MaxClimb == 0
                     && log.MaxSink == 0
                     ? true : false;
-                bool isValid = isInValid ? false : true;
+                bool isValid = !isInvalid;
 
                 if (LogReceived != null)
                 {
-                    ReceivingVarioData<VarioLogEventArgs> dataEA = new ReceivingVarioData<VarioLogEventArgs>() { Data = new VarioLogEventArgs() { VarioLog = log, IsValid = isValid }, HasErrors = HasErrors, RawData = data, OutgoingPacketCounter = packetCounter, ReceivedPacketNumber = receivedPacketCounter, ActualResponse = actualResponse };
+                    ReceivingVarioData<VarioLogEventArgs> dataEA = new ReceivingVarioData<VarioLogEventArgs>() { Data = new VarioLogEventArgs() { VarioLog = log, IsValid = isValid }, HasErrors = hasErrors, RawData = data, OutgoingPacketCounter = packetCounter, ReceivedPacketNumber = receivedPacketCounter, ActualResponse = actualResponse };
                     LogReceived(this, dataEA);
                 }
             }
@@ -495,9 +494,9 @@ namespace CalroVio.Usb
 		/// </summary>
 		protected byte[] GetTracks(byte[] data)
 		{
-			int offset = 4;//packet header
-			byte[] trackLogData = System.Array.CreateInstance(typeof(byte), _bytesRequested) as byte[];
-			Array.ConstrainedCopy((Array)data, offset, trackLogData, 0, _bytesRequested);
+			int offset = MIN_PACKET_SIZE;//packet header
+			byte[] trackLogData = new byte[_bytesRequested];
+			Array.ConstrainedCopy(data, offset, trackLogData, 0, _bytesRequested);
 			return trackLogData;
 		}
 
@@ -546,21 +545,21 @@ namespace CalroVio.Usb
 					cmd[checksumOffset] = ByteArrayExtension.Checksum(cmd);
 				try
 				{
-						byte[] command1 = new byte[OutputReportLength];
+						byte[] report = new byte[OutputReportLength];
 					byte[] packetCounterBytes = BitConverter.GetBytes(packetCounter);
-					command1[OutputReportLength - 2] = packetCounterBytes[0];
-					command1[OutputReportLength - 1] = packetCounterBytes[1];
-					cmd.CopyTo(command1, 0);
+					report[OutputReportLength - 2] = packetCounterBytes[0];
+					report[OutputReportLength - 1] = packetCounterBytes[1];
+					cmd.CopyTo(report, 0);
 					// lastCommand and the pending flag are set before the write so the reply is
 					// matched to this command and further sends are refused until it arrives (or
 					// the write fails, or the device is removed).
 					lastCommand = command;
                     CalroVio.Shared.Logging.LogMessage("PENDING: " + command);
 					_responsePending = true;
-					fileStream.Write(command1, 0, OutputReportLength);
+					fileStream.Write(report, 0, OutputReportLength);
 					if (VarioCommandSent != null)
 					{
-						VarioCommandSent(this, new VarioCommandEventArgs { Data = command, RawData = command1, ReceivedPacketNumber = receivedPacketCounter, OutgoingPacketCounter = packetCounter });
+						VarioCommandSent(this, new VarioCommandEventArgs { Data = command, RawData = report, ReceivedPacketNumber = receivedPacketCounter, OutgoingPacketCounter = packetCounter });
 					}
 				}
 				catch (Exception)
