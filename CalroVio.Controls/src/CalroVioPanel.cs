@@ -14,7 +14,7 @@ namespace CalroVio.Controls
 
         public object DisabledContent
         {
-            get { return (object)GetValue(DisabledContentProperty); }
+            get { return GetValue(DisabledContentProperty); }
             set { SetValue(DisabledContentProperty, value); }
         }
 

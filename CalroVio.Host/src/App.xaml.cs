@@ -78,7 +78,7 @@ namespace CalroVio.Host
             {
                 Shared.Logging.Log(string.Format("\r\n****** Dispatcher Exception: {0}",
                     ex.StackTrace));
-                MessageBox.Show(ex.Message.ToString());
+                MessageBox.Show(ex.Message);
             }
             else
             {

@@ -299,7 +299,7 @@ namespace CalroVio.Model
             }
             catch ( Exception e )
             {
-                Logging.LogError( "[Exception] DashboardViewModel:" + e.Message.ToString() );
+                Logging.LogError( "[Exception] DashboardViewModel:" + e.Message );
             }
 
         }

@@ -42,10 +42,10 @@ namespace CalroVio.Model
         /// Each flag is a single distinct bit, so several can be set together in one byte and
         /// tested with a bitwise AND; a new flag must take an unused power of two.
         /// </summary>
-        public const byte IsClimbChirpEnabled = (byte)0x01;
-        public const byte IsAdaptiveClimbThresholdEnabled = (byte)0x02;
-        public const byte IsAdaptiveDampingEnabled = (byte)0x04;
-        public const byte IsSpeedAccelEnabled = (byte)0x08;
-        public const byte IsZeroLiftClickEnabled = (byte)0x10;
+        public const byte IsClimbChirpEnabled = 0x01;
+        public const byte IsAdaptiveClimbThresholdEnabled = 0x02;
+        public const byte IsAdaptiveDampingEnabled = 0x04;
+        public const byte IsSpeedAccelEnabled = 0x08;
+        public const byte IsZeroLiftClickEnabled = 0x10;
     }
 }

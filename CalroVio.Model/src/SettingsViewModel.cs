@@ -387,11 +387,11 @@ namespace CalroVio.Model
             // Flags bits: 1 selects chirp over beep, 2 adaptive climb, 4 adaptive damping, 8 speed
             // accel, 16 zero-lift click. OnSaveSettings packs the same bits. For example, chirp
             // plus adaptive climb gives 3.
-            this.ClimbTone = ((o.Flags & 1) == 0) ? ClimbTone.Beep : ClimbTone.Chirp;
-            this.IsAdaptiveClimbEnabled = (o.Flags & 2) != 0;
-            this.IsAdaptiveDampingEnabled = (o.Flags & 4) != 0;
-            this.IsSpeedAccelEnabled = (o.Flags & 8) != 0;
-            this.IsZeroLiftClickEnabled = (o.Flags & 16) != 0;
+            this.ClimbTone = ((o.Flags & VarioFlags.IsClimbChirpEnabled) == 0) ? ClimbTone.Beep : ClimbTone.Chirp;
+            this.IsAdaptiveClimbEnabled = (o.Flags & VarioFlags.IsAdaptiveClimbThresholdEnabled) != 0;
+            this.IsAdaptiveDampingEnabled = (o.Flags & VarioFlags.IsAdaptiveDampingEnabled) != 0;
+            this.IsSpeedAccelEnabled = (o.Flags & VarioFlags.IsSpeedAccelEnabled) != 0;
+            this.IsZeroLiftClickEnabled = (o.Flags & VarioFlags.IsZeroLiftClickEnabled) != 0;
             // The master filter switch is derived, and is on only when both adaptive bits are set.
             // Its setter runs after both bits have been read, so forcing them on changes nothing
             // here.
@@ -492,15 +492,15 @@ namespace CalroVio.Model
 
             byte flags = (byte)(oflags & ~31);
 
-            if (this.ClimbTone == ClimbTone.Chirp) flags |= 1;
+            if (this.ClimbTone == ClimbTone.Chirp) flags |= VarioFlags.IsClimbChirpEnabled;
 
-            if (this.IsAdaptiveClimbEnabled) flags |= 2;
+            if (this.IsAdaptiveClimbEnabled) flags |= VarioFlags.IsAdaptiveClimbThresholdEnabled;
 
-            if (this.IsAdaptiveDampingEnabled) flags |= 4;
+            if (this.IsAdaptiveDampingEnabled) flags |= VarioFlags.IsAdaptiveDampingEnabled;
 
-            if (this.IsSpeedAccelEnabled) flags |= 8;
+            if (this.IsSpeedAccelEnabled) flags |= VarioFlags.IsSpeedAccelEnabled;
 
-            if (this.IsZeroLiftClickEnabled) flags |= 16;
+            if (this.IsZeroLiftClickEnabled) flags |= VarioFlags.IsZeroLiftClickEnabled;
 
             options.Flags = flags;
 
