@@ -137,7 +137,7 @@ namespace CalroVio.Controls
         {
             Point newPoint = e.GetPosition(this.Parent as FrameworkElement);
 
-            FrameworkElement elt = (this.Parent as FrameworkElement);
+            FrameworkElement parent = this.Parent as FrameworkElement;
 
             double xoff = newPoint.X-this.lastDragPoint.X;
 
@@ -161,11 +161,11 @@ namespace CalroVio.Controls
             
             // When pinned to the left edge, the right margin gives way; otherwise the window is
             // pinned to the right edge.
-            if ((elt.ActualWidth-left-right)<this.MinWidth && left==0)
-                right = elt.ActualWidth-this.MinWidth;
-            else if ((elt.ActualWidth - left - right) < this.MinWidth) {
+            if ((parent.ActualWidth-left-right)<this.MinWidth && left==0)
+                right = parent.ActualWidth-this.MinWidth;
+            else if ((parent.ActualWidth - left - right) < this.MinWidth) {
                 right = 0;
-                left = elt.ActualWidth - this.MinWidth;
+                left = parent.ActualWidth - this.MinWidth;
             }           
 
             this.Margin = new Thickness(){Bottom = 0, Top= 0, Left= left, Right=right};
@@ -179,7 +179,7 @@ namespace CalroVio.Controls
         {
             Point newPoint = e.GetPosition(this.Parent as FrameworkElement);
 
-            FrameworkElement elt = (this.Parent as FrameworkElement);
+            FrameworkElement parent = this.Parent as FrameworkElement;
 
             // Dragging right gives a negative offset, which shrinks the right margin and widens
             // the window.
@@ -188,8 +188,8 @@ namespace CalroVio.Controls
             double right = this.Margin.Right + xoff;			
 
             // Caps the right margin so the visible width never drops below MinWidth.
-            if ((elt.ActualWidth - right - this.Margin.Left) < this.MinWidth) {
-                right = elt.ActualWidth - this.MinWidth-this.Margin.Left;
+            if ((parent.ActualWidth - right - this.Margin.Left) < this.MinWidth) {
+                right = parent.ActualWidth - this.MinWidth-this.Margin.Left;
             }
 
             // A negative result is clamped to zero so the handle cannot pass the parent's right
@@ -210,7 +210,7 @@ namespace CalroVio.Controls
         {
             Point newPoint = e.GetPosition(this.Parent as FrameworkElement);
 
-            FrameworkElement elt = (this.Parent as FrameworkElement);
+            FrameworkElement parent = this.Parent as FrameworkElement;
 
             double xoff = newPoint.X - this.lastDragPoint.X;
 
@@ -219,9 +219,9 @@ namespace CalroVio.Controls
            
 
             // Caps the left margin so the visible width stays at least MinWidth.
-            if ((elt.ActualWidth - left - this.Margin.Right) < this.MinWidth)
+            if ((parent.ActualWidth - left - this.Margin.Right) < this.MinWidth)
             {
-                left = elt.ActualWidth - this.MinWidth - this.Margin.Right;
+                left = parent.ActualWidth - this.MinWidth - this.Margin.Right;
             }
 
             // Negative values are clamped to zero so the handle stops at the parent's left edge.

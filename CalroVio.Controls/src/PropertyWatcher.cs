@@ -14,7 +14,7 @@ namespace CalroVio.Controls
 		#region Fields (3)
 
 		public static readonly DependencyProperty TargetProperty = DependencyProperty.Register("Target", typeof(Object), typeof(PropertyWatcher), new PropertyMetadata(null, OnTargetPropertyChanged));
-		private Binding bx;
+		private Binding binding;
 		private PropertyChangedEventHandler propertyChanged;
 
 		#endregion Fields
@@ -23,11 +23,11 @@ namespace CalroVio.Controls
 
 		public PropertyWatcher(Object source, String property)
 		{
-			bx = new Binding(property);
-			bx.Source = source;
+			binding = new Binding(property);
+			binding.Source = source;
 			// The binding writes into Target whenever the source property changes, which runs
 			// OnTargetPropertyChanged.
-			BindingOperations.SetBinding(this, PropertyWatcher.TargetProperty, bx);
+			BindingOperations.SetBinding(this, PropertyWatcher.TargetProperty, binding);
 		}
 
 		#endregion Constructors
@@ -65,11 +65,11 @@ namespace CalroVio.Controls
 		/// The event always names "Target"; listeners read the watched value from the source
 		/// themselves.
 		/// </summary>
-		protected void RaisePropertyChanged(string Name)
+		protected void RaisePropertyChanged(string name)
 		{
 			if (propertyChanged != null)
 			{
-				propertyChanged(this, new PropertyChangedEventArgs(Name));
+				propertyChanged(this, new PropertyChangedEventArgs(name));
 			}
 		}
 

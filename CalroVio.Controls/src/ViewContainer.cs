@@ -63,7 +63,7 @@ namespace CalroVio.Controls
 		{
 			// The new view is created before the old one is removed, so a failure here leaves the
 			// current view in place.
-			FrameworkElement tmp = ViewController.CreateView(viewName, dataContext);
+			FrameworkElement view = ViewController.CreateView(viewName, dataContext);
 			if (removeCurrent && CurrentView != null)
 			{
 				// Clearing DataContext detaches the old view from its data before it is dropped.
@@ -74,8 +74,8 @@ namespace CalroVio.Controls
 
 			// With removeCurrent false the old view stays in the grid, stacked under the new one,
 			// and is no longer tracked by CurrentView.
-			grid.Children.Add(tmp);
-			CurrentView = tmp;
+			grid.Children.Add(view);
+			CurrentView = view;
 		}
 
 		#endregion Methods

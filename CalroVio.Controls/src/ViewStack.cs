@@ -17,7 +17,7 @@ namespace CalroVio.Controls
 
 		public static readonly DependencyProperty SelectedChildProperty = DependencyProperty.Register("SelectedChild", typeof(FrameworkElement), typeof(ViewStack), new PropertyMetadata(OnSelectedChildChanged));
 		public static readonly DependencyProperty SelectedIndexProperty = DependencyProperty.Register("SelectedIndex", typeof(Int32), typeof(ViewStack), new PropertyMetadata(OnSelectedIndexChanged));
-		private bool __loaded = false;
+		private bool loaded = false;
 
 		#endregion Fields
 
@@ -38,7 +38,7 @@ namespace CalroVio.Controls
 
 		#region Properties (3)
 
-		public Boolean IsLoaded { get { return __loaded; } }
+		public Boolean IsLoaded { get { return loaded; } }
 
 		public FrameworkElement SelectedChild
 		{
@@ -76,12 +76,12 @@ namespace CalroVio.Controls
 				// yet; it is applied once loaded. -1 selects no child.
 				if ((value >= -1 && value < Items.Count) || !IsLoaded)
 				{
-					ViewStackChangedEventArgs tmp = new ViewStackChangedEventArgs(SelectedIndex, value);
-					if (tmp.OldIndex != tmp.NewIndex && IsLoaded)
+					ViewStackChangedEventArgs args = new ViewStackChangedEventArgs(SelectedIndex, value);
+					if (args.OldIndex != args.NewIndex && IsLoaded)
 					{
 						if (Changed != null)
 						{
-							Changed(this, tmp);								
+							Changed(this, args);								
 						}
 					}
 
@@ -116,23 +116,23 @@ namespace CalroVio.Controls
 
 		private static void OnSelectedChildChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
 		{
-			ViewStack tmp = d as ViewStack;
-			if (tmp.IsLoaded)
+			ViewStack viewStack = d as ViewStack;
+			if (viewStack.IsLoaded)
 			{
 				// Going through SelectedIndex keeps the index and the Changed event consistent
 				// with the child.
-				tmp.SelectedIndex = tmp.Items.IndexOf(e.NewValue);
+				viewStack.SelectedIndex = viewStack.Items.IndexOf(e.NewValue);
 			}
 		}
 
 		private static void OnSelectedIndexChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
 		{
-			ViewStack tmp = d as ViewStack;
-			if (tmp.IsLoaded)
+			ViewStack viewStack = d as ViewStack;
+			if (viewStack.IsLoaded)
 			{
-				for (Int32 i = 0; i < tmp.Items.Count; ++i)
+				for (Int32 i = 0; i < viewStack.Items.Count; ++i)
 				{
-					(tmp.Items[i] as FrameworkElement).Visibility = (i == (Int32)e.NewValue) ? Visibility.Visible : Visibility.Collapsed;
+					(viewStack.Items[i] as FrameworkElement).Visibility = (i == (Int32)e.NewValue) ? Visibility.Visible : Visibility.Collapsed;
 				}
 			}
 		}
@@ -193,7 +193,7 @@ namespace CalroVio.Controls
 		/// </summary>
 		private void ViewStack_Loaded(object sender, RoutedEventArgs e)
 		{
-			__loaded = true;
+			loaded = true;
 			ApplySelectedIndex();
 		}
 
