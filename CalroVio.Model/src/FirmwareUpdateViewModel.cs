@@ -223,11 +223,7 @@ namespace CalroVio.Model
 
         protected DriveInfo FindDriveByLabel( string name )
         {
-            DriveInfo[] allDrives
-
-      = DriveInfo.GetDrives();
-
-            foreach ( DriveInfo d in allDrives )
+            foreach ( DriveInfo d in DriveInfo.GetDrives() )
             {
 
                 // IsReady is checked first because reading VolumeLabel on a drive that is not
